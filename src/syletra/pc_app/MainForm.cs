@@ -716,6 +716,7 @@ namespace ScreenTimeMeterPc
                 return;
             }
 
+            grid.CurrentCell = null;
             grid.Columns.Clear();
             grid.Rows.Clear();
             grid.Columns.Add("App", "アプリ");
@@ -768,7 +769,7 @@ namespace ScreenTimeMeterPc
             }
         }
 
-        private static string FormatLongMinutes(int minutes)
+        internal static string FormatLongMinutes(int minutes)
         {
             if (minutes < 60)
             {

@@ -1,0 +1,13 @@
+namespace ScreenTimeMeterPc
+{
+    internal enum IconKind
+    {
+        Home,
+        List,
+        Clock,
+        Chart,
+        Window,
+        Help,
+        Startup
+    }
+}

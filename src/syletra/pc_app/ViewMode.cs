@@ -1,0 +1,10 @@
+namespace ScreenTimeMeterPc
+{
+    internal enum ViewMode
+    {
+        Dashboard,
+        Details,
+        History,
+        Projection
+    }
+}
