@@ -37,7 +37,7 @@ namespace ScreenTimeMeterPc.Tests
         {
             string folder = SeedTwoDays();
             MainForm form = Ui.Start(false);
-            Assert.True(form.Visible);
+            Assert.True(Ui.IsOnScreen(form));
             Assert.Equal(ViewMode.Dashboard, Ui.Get<ViewMode>(form, "currentView"));
             Assert.Equal("60分", Ui.Get<Label>(form, "todayValueLabel").Text);
             Assert.Equal("1.0時間", Ui.Get<Label>(form, "todayHoursLabel").Text);
@@ -47,8 +47,8 @@ namespace ScreenTimeMeterPc.Tests
             Ui.Exit(form);
 
             MainForm tray = Ui.Start(true);
-            Assert.False(tray.Visible);
-            Assert.True(Ui.Get<OverlayForm>(tray, "overlayForm").Visible);
+            Assert.False(tray.Visible || Ui.IsOnScreen(tray));
+            Assert.True(Ui.IsOnScreen(Ui.Get<OverlayForm>(tray, "overlayForm")));
             Ui.Exit(tray);
         }
 
@@ -104,7 +104,7 @@ namespace ScreenTimeMeterPc.Tests
             MainForm form = Ui.Start(false);
             form.Close();
             Ui.Pump(100);
-            Assert.False(form.Visible);
+            Assert.False(form.Visible || Ui.IsOnScreen(form));
             Assert.True(Ui.Get<Timer>(form, "captureTimer").Enabled);
             UsageStore store = Ui.Get<UsageStore>(form, "store");
             for (int i = 0; i < 150; i++)
@@ -113,7 +113,7 @@ namespace ScreenTimeMeterPc.Tests
             }
 
             Ui.TrayItem(form, "画面を表示");
-            Assert.True(form.Visible);
+            Assert.True(Ui.IsOnScreen(form));
             Assert.Equal("Screen Time Meter PC - 今日 0時間2分", Ui.Get<NotifyIcon>(form, "trayIcon").Text);
             Ui.TrayItem(form, "終了");
             Assert.True(form.IsDisposed);

@@ -77,11 +77,24 @@ namespace ScreenTimeMeterPc.Tests
         // Real X input through xdotool, as a user gives it.
         public static void XDoTool(string arguments)
         {
-            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
-            {
-                process.WaitForExit();
-            }
+            Run("xdotool", arguments);
             Pump(600); // longer than a double click, as a user waits
+        }
+
+        // What the X server shows: under Mono, Visible alone can say false for a mapped window.
+        public static bool IsOnScreen(Form form)
+        {
+            return Run("xwininfo", "-id " + form.Handle).Contains("IsViewable");
+        }
+
+        private static string Run(string file, string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
         public static void Click(Control control)

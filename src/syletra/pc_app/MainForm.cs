@@ -184,8 +184,8 @@ namespace ScreenTimeMeterPc
 
         private void HideToTray(bool showTip)
         {
-            Hide();
             ShowInTaskbar = false;
+            Hide();
             if (showTip && !trayTipShown)
             {
                 trayIcon.BalloonTipTitle = "Screen Time Meter PC";
