@@ -205,9 +205,14 @@ namespace ScreenTimeMeterPc.Tests
             }
             finally
             {
+                RegistryKey key = Registry.CurrentUser.CreateSubKey(RunKey);
                 if (original != null)
                 {
-                    Registry.CurrentUser.CreateSubKey(RunKey).SetValue("ScreenTimeMeterPC", original);
+                    key.SetValue("ScreenTimeMeterPC", original);
+                }
+                else
+                {
+                    key.DeleteValue("ScreenTimeMeterPC", false);
                 }
             }
             Ui.Exit(form);
