@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -20,14 +21,14 @@ namespace ScreenTimeMeterPc
 
         public Color BaseColor { get; set; }
 
-        protected override void OnMouseEnter(System.EventArgs e)
+        protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
             hover = true;
             Invalidate();
         }
 
-        protected override void OnMouseLeave(System.EventArgs e)
+        protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
             hover = false;
@@ -39,7 +40,7 @@ namespace ScreenTimeMeterPc
             Graphics g = e.Graphics;
             g.Clear(Parent == null ? BackColor : Parent.BackColor);
             g.SmoothingMode = SmoothingMode.AntiAlias;
-            int side = System.Math.Min(Width, Height) - 1;
+            int side = Math.Min(Width, Height) - 1;
             var square = new Rectangle((Width - side) / 2, (Height - side) / 2, side, side);
             Color fill = hover ? ControlPaint.Dark(BaseColor, 0.05f) : BaseColor;
             using (GraphicsPath path = RoundedPanel.CreatePath(square, 10))

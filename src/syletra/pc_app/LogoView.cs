@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -18,7 +19,7 @@ namespace ScreenTimeMeterPc
             Graphics g = e.Graphics;
             g.Clear(Parent == null ? BackColor : Parent.BackColor);
             g.SmoothingMode = SmoothingMode.AntiAlias;
-            int side = System.Math.Min(Width, Height) - 6;
+            int side = Math.Min(Width, Height) - 6;
             var badge = new Rectangle((Width - side) / 2, (Height - side) / 2, side, side);
             int x = badge.Left + side / 2;
             int y = badge.Top + side / 2;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -23,7 +24,7 @@ namespace ScreenTimeMeterPc
         protected override void OnPaint(PaintEventArgs e)
         {
             e.Graphics.Clear(Parent == null ? Color.White : Parent.BackColor);
-            int rowHeight = System.Math.Max(1, Height / System.Math.Max(1, items.Count));
+            int rowHeight = Math.Max(1, Height / Math.Max(1, items.Count));
             using (var labelBrush = new SolidBrush(Color.FromArgb(104, 114, 117)))
             using (var valueBrush = new SolidBrush(Color.FromArgb(63, 69, 72)))
             using (var valueFont = new Font(Font, FontStyle.Bold))
@@ -34,7 +35,7 @@ namespace ScreenTimeMeterPc
                 {
                     var row = new Rectangle(0, i * rowHeight, Width, rowHeight);
                     e.Graphics.DrawString(items[i].Label, Font, labelBrush, row, left);
-                    e.Graphics.DrawString(MainForm.FormatLongMinutes((int)System.Math.Round(items[i].Minutes)), valueFont, valueBrush, row, right);
+                    e.Graphics.DrawString(MainForm.FormatLongMinutes((int)Math.Round(items[i].Minutes)), valueFont, valueBrush, row, right);
                 }
             }
         }
