@@ -1003,7 +1003,7 @@ namespace ScreenTimeMeterPc
 
         private void UpdateTrayText(UsageSnapshot snapshot)
         {
-            string text = string.Format("{0} PC - 今日 {1}", "Screen Time Meter", TimeText.FormatHoursMinutes(snapshot.TodayMinutes));
+            string text = string.Format("Screen Time Meter PC - 今日 {0}", TimeText.FormatHoursMinutes(snapshot.TodayMinutes));
             if (text.Length > 63)
             {
                 text = text.Substring(0, 63);
