@@ -561,7 +561,7 @@ namespace ScreenTimeMeterPc
 
         private DataGridView CreateGrid()
         {
-            var grid = new DataGridView
+            return new DataGridView
             {
                 BackgroundColor = Color.White,
                 BorderStyle = BorderStyle.None,
@@ -590,7 +590,6 @@ namespace ScreenTimeMeterPc
                 GridColor = ColorBorder,
                 ReadOnly = true
             };
-            return grid;
         }
 
         private void DetailGridCellContentClick(object sender, DataGridViewCellEventArgs e)
@@ -921,10 +920,8 @@ namespace ScreenTimeMeterPc
 
             Rectangle screen = Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.WorkingArea;
             Size size = OverlayForm.GetSizeForScale(scale);
-            int width = size.Width;
-            int height = size.Height;
-            int maxX = Math.Max(screen.Left, screen.Right - width);
-            int maxY = Math.Max(screen.Top, screen.Bottom - height);
+            int maxX = Math.Max(screen.Left, screen.Right - size.Width);
+            int maxY = Math.Max(screen.Top, screen.Bottom - size.Height);
             int x = Math.Min(Math.Max(location.X, screen.Left), maxX);
             int y = Math.Min(Math.Max(location.Y, screen.Top), maxY);
             return new Point(x, y);
