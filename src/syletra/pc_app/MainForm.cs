@@ -918,12 +918,12 @@ namespace ScreenTimeMeterPc
                 return location;
             }
 
-            Rectangle screen = Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.WorkingArea;
+            Rectangle area = Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.WorkingArea;
             Size size = OverlayForm.GetSizeForScale(scale);
-            int maxX = Math.Max(screen.Left, screen.Right - size.Width);
-            int maxY = Math.Max(screen.Top, screen.Bottom - size.Height);
-            int x = Math.Min(Math.Max(location.X, screen.Left), maxX);
-            int y = Math.Min(Math.Max(location.Y, screen.Top), maxY);
+            int maxX = Math.Max(area.Left, area.Right - size.Width);
+            int maxY = Math.Max(area.Top, area.Bottom - size.Height);
+            int x = Math.Min(Math.Max(location.X, area.Left), maxX);
+            int y = Math.Min(Math.Max(location.Y, area.Top), maxY);
             return new Point(x, y);
         }
 
@@ -943,8 +943,8 @@ namespace ScreenTimeMeterPc
 
         private static Point GetDefaultOverlayLocation()
         {
-            Rectangle screen = Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.WorkingArea;
-            return new Point(screen.Left + 80, screen.Top + 96);
+            Rectangle area = Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.WorkingArea;
+            return new Point(area.Left + 80, area.Top + 96);
         }
 
         private void ResetOverlayLocation()
