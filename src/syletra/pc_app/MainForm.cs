@@ -387,8 +387,7 @@ namespace ScreenTimeMeterPc
             todayCard.Margin = new Padding(0, 0, 14, 14);
             layout.Controls.Add(todayCard, 0, 1);
 
-            var todayTitle = SmallTitle("今日");
-            todayCard.Controls.Add(todayTitle);
+            todayCard.Controls.Add(SmallTitle("今日"));
             todayValueLabel = new Label();
             todayValueLabel.Dock = DockStyle.Top;
             todayValueLabel.Height = 104;
@@ -417,8 +416,7 @@ namespace ScreenTimeMeterPc
             projectionCard.Margin = new Padding(0, 0, 0, 14);
             layout.Controls.Add(projectionCard, 1, 1);
 
-            var projectionTitle = SmallTitle("長期換算");
-            projectionCard.Controls.Add(projectionTitle);
+            projectionCard.Controls.Add(SmallTitle("長期換算"));
             projectionPanel = new ProjectionPanel();
             projectionPanel.Dock = DockStyle.Fill;
             projectionCard.Controls.Add(projectionPanel);
@@ -427,8 +425,7 @@ namespace ScreenTimeMeterPc
             var infoCard = Card(ColorPanelBlue);
             infoCard.Margin = new Padding(0, 0, 14, 14);
             layout.Controls.Add(infoCard, 0, 2);
-            var infoTitle = SmallTitle("PC版の計測方法");
-            infoCard.Controls.Add(infoTitle);
+            infoCard.Controls.Add(SmallTitle("PC版の計測方法"));
             var infoText = BodyLabel("前面にあるウィンドウのプロセスを記録します。自分自身の画面は自動で除外し、詳細画面でアプリごとの除外も切り替えられます。スマホ本体の履歴はPCから直接取得できないため、PC版はWindows利用時間の常時表示アプリとして動作します。", ColorText, false);
             infoText.Dock = DockStyle.Fill;
             infoCard.Controls.Add(infoText);
