@@ -842,7 +842,7 @@ namespace ScreenTimeMeterPc
                     {
                         scale = OverlayForm.ClampScale(scale);
                         Screen screen = FindScreen(parts[1]);
-                        Rectangle area = screen == null && Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : (screen == null ? Screen.PrimaryScreen.WorkingArea : screen.WorkingArea);
+                        Rectangle area = screen != null ? screen.WorkingArea : (Screen.PrimaryScreen == null ? SystemInformation.VirtualScreen : Screen.PrimaryScreen.WorkingArea);
                         Point location = new Point(area.Left + x, area.Top + y);
                         return new OverlayState(ClampOverlayLocation(location, scale), scale);
                     }
